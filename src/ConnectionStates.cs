@@ -1,0 +1,14 @@
+/*
+ * Connection results: still waiting, ok, busy, no dialtone, or no carrier.
+ */
+namespace GSMDemo
+{
+	public enum ConnectionStates
+	{
+		Waiting,
+		Ok,
+		Busy,
+		NoDialtone,
+		NoCarrier
+	};
+}
