@@ -49,13 +49,13 @@ namespace GSMDemo
 		private static extern void dllShutdown();
 		[DllImport("gsmsdk.dll")]
 		public static extern ErrorCodes DLGSM_GetSMSCount(MessageType mt, out int Count);
-		[DllImport("gsmsdk.dll")]
+		[DllImport("gsmsdk.dll", CharSet = CharSet.Unicode)]
 		public static extern bool DLGSM_GetSMSTime(int idx, string tm);
-		[DllImport("gsmsdk.dll")]
+		[DllImport("gsmsdk.dll", CharSet = CharSet.Unicode)]
 		public static extern bool DLGSM_GetSMSDate(int idx, string dt);
-		[DllImport("gsmsdk.dll")]
+		[DllImport("gsmsdk.dll", CharSet = CharSet.Unicode)]
 		public static extern bool DLGSM_GetSMSNumber(int idx, string num);
-		[DllImport("gsmsdk.dll")]
+		[DllImport("gsmsdk.dll", CharSet = CharSet.Unicode)]
 		public static extern bool DLGSM_ReadSMS(int idx, string txt);
 		[DllImport("gsmsdk.dll")]
 		public static extern bool DLGSM_DeleteSMS(int idx);
@@ -84,7 +84,7 @@ namespace GSMDemo
 
 			public static void Throw(ErrorCodes error)
 			{
-				if (error != ErrorCodes.ErrorOk)
+				if (error != ErrorCodes.Ok)
 				{
 					IntPtr s = DLGSM_GetLastErrorMessage();
 					throw new GsmException(Marshal.PtrToStringUni(s), error);

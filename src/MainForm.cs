@@ -125,7 +125,7 @@ namespace GSMDemo
 			RSSI_Bars = 0;
 			bCall.ForeColor = Color.Blue;
 			bHangup.ForeColor = Color.Red;
-			RingWavFileName = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\GSMDemo_Ring.wav";
+			RingWavFileName = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\GSMDemo_Ring.wav";
 			System.Resources.ResourceManager res = new ResourceManager("GSMDemo.Velrara",Assembly.GetExecutingAssembly());
 			bannerImage = (System.Drawing.Image)res.GetObject("DLBanner");
 			notifyIcon = new NotifyIcon();
@@ -919,7 +919,7 @@ namespace GSMDemo
 		private void Fill_LostCallsFromFile()
 		{
 			XmlDocument xmldoc = new XmlDocument();
-			string path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 			xmldoc.Load (path + "\\LostCalls.xml");
 			Message mes;
 			foreach (XmlElement xnode in xmldoc.DocumentElement.ChildNodes)
@@ -936,7 +936,7 @@ namespace GSMDemo
 		private void Fill_LostCallsToFile()
 		{
 			XmlDocument xmldoc = new XmlDocument();
-			string path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 			xmldoc.Load(path + "\\LostCalls.xml");
 
 			xmldoc.DocumentElement.RemoveAll();
