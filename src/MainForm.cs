@@ -291,6 +291,7 @@ namespace GSMDemo
             this.tbDialPhoneNumber.Size = new System.Drawing.Size(187, 22);
             this.tbDialPhoneNumber.Text = "";
             this.tbDialPhoneNumber.TextChanged += new System.EventHandler(this.tbDialPhoneNumber_TextChanged);
+            this.tbDialPhoneNumber.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.tbDialPhoneNumber_KeyPress);
             // b3
             this.b3.Location = new System.Drawing.Point(149, 82);
             this.b3.Size = new System.Drawing.Size(59, 20);
@@ -728,12 +729,8 @@ namespace GSMDemo
 
 							DLGSM.RingState = RingStateMachine.Incoming;
 							Sound.Play(RingWavFileName);
-							DialogResult choice = answerdb.ShowDialog();
-							if(choice == DialogResult.Abort)
-							{
-								DLGSM.HangUp();
-								Sound.Stop();
-							}
+							// Shown once this tick has ended, so that the ticks that notice a missed call go on.
+							BeginInvoke(new EventHandler(ShowAnswerDialogBox));
 						}
 						break;
 
@@ -764,6 +761,16 @@ namespace GSMDemo
 					this.tbDialPhoneNumber.Text = "Power-on GSM...";
 					DLGSM.PowerOn();
 				}
+			}
+		}
+
+		private void ShowAnswerDialogBox(object sender, System.EventArgs e)
+		{
+			DialogResult choice = answerdb.ShowDialog();
+			if(choice == DialogResult.Abort)
+			{
+				DLGSM.HangUp();
+				Sound.Stop();
 			}
 		}
 
@@ -1014,10 +1021,10 @@ namespace GSMDemo
 						me.ID = ID;
 						me.State = MessageState.Read;
 						this._InboxMessages.Add (me);
-						ListViewItem item = new ListViewItem(date);
+						ListViewItem item = new ListViewItem(me.Date);
 						item.ImageIndex = 7;
-						item.SubItems.Add(time);
-						item.SubItems.Add (number);
+						item.SubItems.Add(me.Time);
+						item.SubItems.Add (me.Number);
 						lslInBox.Items.Add(item);
 					}
 				}
@@ -1068,10 +1075,10 @@ namespace GSMDemo
 						me.ID = ID;
 						me.State = MessageState.Unread;
 						this._InboxMessages.Add (me);
-						ListViewItem item = new ListViewItem(date);
+						ListViewItem item = new ListViewItem(me.Date);
 						item.ImageIndex = 5;
-						item.SubItems.Add(time);
-						item.SubItems.Add (number);
+						item.SubItems.Add(me.Time);
+						item.SubItems.Add (me.Number);
 						lslInBox.Items.Add(item);
                   Sound.Play(SMSWavFileName);
 						Thread.Sleep(500);
@@ -1116,7 +1123,7 @@ namespace GSMDemo
 						me.ID = ID;
 						me.State = MessageState.Read;
 						this._OutboxMessages.Add (me);
-						ListViewItem item = new ListViewItem(number);
+						ListViewItem item = new ListViewItem(me.Number);
 						item.ImageIndex = 7;
 						lslOutBox.Items.Add(item);
 					}
@@ -1158,7 +1165,7 @@ namespace GSMDemo
 						me.ID = ID;
 						me.State = MessageState.Read;
 						this._SentMessages.Add (me);
-						ListViewItem item = new ListViewItem(number);
+						ListViewItem item = new ListViewItem(me.Number);
 						item.ImageIndex = 7;
 						lslSent.Items.Add(item);
 					}
@@ -1245,6 +1252,8 @@ namespace GSMDemo
 
 		private void menuItem1_Click(object sender, System.EventArgs e)
 		{
+			int count;
+			DLGSM.GetSMSCount(_mtyp, out count);
 			switch (_mtyp)
 			{
 				case MessageType.Inbox:
@@ -1358,7 +1367,7 @@ namespace GSMDemo
 			}
 			else
 			{
-				this._LostCalls.Add (mes);
+				this._LostCalls.Insert(0, mes);
 			}
 			return bRetur;
 		}

@@ -179,8 +179,8 @@ namespace GSMDemo
 			hIcon = ExtractIconEx( Assembly.GetCallingAssembly().GetName().CodeBase, 0, 0, ref hIcon, 1 );
 			BitConverter.GetBytes( (int)hIcon ).CopyTo( m_data, 20 );
 			// uFlags
-			m_flags = NotifyIconFlags.Icon;
-			// Only the Icon flag is set here; setting Text adds ToolTip later.
+			m_flags = NotifyIconFlags.Icon | NotifyIconFlags.Message;
+			// The Icon and Message flags are set here; setting Text adds ToolTip later.
 			BitConverter.GetBytes( (uint)m_flags ).CopyTo( m_data, 12 );
 			// uCallbackMessage (system message to look for in the mwindow)
 			BitConverter.GetBytes( WM_NOTIFY ).CopyTo( m_data, 16 );

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -15,14 +16,25 @@ namespace GSMDemo.Tests
 {
 	/// <summary>
 	/// A fresh folder for the module's world, named by GSM_MODEM_DIR; files come in name, text pairs.
+	/// Log holds what the stand-ins printed on stderr since.
 	/// </summary>
 	public sealed class Modem : IDisposable
 	{
 		public readonly string Dir = Path.Combine(Path.GetTempPath(), "gsmdemo-" + Guid.NewGuid().ToString("N"));
+		readonly int stderr;
+
+		[DllImport("libc")] static extern int dup(int fd);
+		[DllImport("libc")] static extern int dup2(int fd, int fd2);
+		[DllImport("libc")] static extern int open(string path, int flags, int mode);
+		[DllImport("libc")] static extern int close(int fd);
 
 		public Modem(params string[] files)
 		{
 			Directory.CreateDirectory(Dir);
+			int log = open(Path.Combine(Dir, "log"), 0x41 | 0x400, 420);	// O_WRONLY | O_CREAT | O_APPEND
+			stderr = dup(2);
+			dup2(log, 2);
+			close(log);
 			Environment.SetEnvironmentVariable("GSM_MODEM_DIR", Dir);
 			for (int i = 0; i < files.Length; i += 2)
 				Write(files[i], files[i + 1]);
@@ -32,11 +44,22 @@ namespace GSMDemo.Tests
 		public void Write(string name, string text) { File.WriteAllText(Path.Combine(Dir, name), text); }
 		public string Read(string name) { string p = Path.Combine(Dir, name); return File.Exists(p) ? File.ReadAllText(p) : null; }
 		public void Delete(string name) { File.Delete(Path.Combine(Dir, name)); }
+		public string Log { get { return Read("log"); } }
 
 		public void Dispose()
 		{
+			dup2(stderr, 2);
+			close(stderr);
 			foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+			{
+				if (f is MainForm)	// the process would end here; its timers would not go on
+				{
+					Person.Get<System.Windows.Forms.Timer>(f, "tRingCheck").Enabled = false;
+					Person.Get<System.Windows.Forms.Timer>(f, "tSMSCheck").Enabled = false;
+				}
+				f.Close();
 				f.Dispose();
+			}
 			Directory.Delete(Dir, true);
 		}
 	}
@@ -66,14 +89,17 @@ namespace GSMDemo.Tests
 		{
 			Queue<Action<Form>> queue = new Queue<Action<Form>>(answers);
 			HashSet<Form> answered = new HashSet<Form>();
+			bool busy = false;
 			System.Windows.Forms.Timer person = new System.Windows.Forms.Timer { Interval = 100 };
 			person.Tick += delegate
 			{
 				Form box = Boxes().FirstOrDefault(f => !answered.Contains(f));
-				if (box != null && queue.Count > 0)
+				if (box != null && queue.Count > 0 && !busy)
 				{
+					busy = true;
 					answered.Add(box);
 					queue.Dequeue()(box);
+					busy = false;
 				}
 			};
 			person.Start();
@@ -108,6 +134,23 @@ namespace GSMDemo.Tests
 		public static void Click(Control owner, string caption)
 		{
 			Controls(owner).OfType<Button>().Single(b => b.Text == caption).PerformClick();
+		}
+
+		/// <summary>Types keys at the end of the box as the keyboard would, one WM_CHAR each.</summary>
+		public static void Type(TextBox control, string keys)
+		{
+			control.SelectionStart = control.TextLength;
+			MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+			foreach (char key in keys)
+				wndProc.Invoke(control, new object[] { System.Windows.Forms.Message.Create(control.Handle, 0x102, (IntPtr)key, IntPtr.Zero) });
+		}
+
+		/// <summary>Clicks the keys of a pad whose captions are the digits, then the caption done.</summary>
+		public static void Enter(Form pad, string digits, string done)
+		{
+			foreach (char digit in digits)
+				Click(pad, digit.ToString());
+			Click(pad, done);
 		}
 
 		public static IEnumerable<Control> Controls(Control owner)
