@@ -52,12 +52,8 @@ namespace GSMDemo.Tests
 			close(stderr);
 			foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
 			{
-				if (f is MainForm)	// the process would end here; its timers would not go on
-				{
-					Person.Get<System.Windows.Forms.Timer>(f, "tRingCheck").Enabled = false;
-					Person.Get<System.Windows.Forms.Timer>(f, "tSMSCheck").Enabled = false;
-				}
-				f.Close();
+				if (f is MainForm)
+					Person.Exit((MainForm)f);
 				f.Dispose();
 			}
 			Directory.Delete(Dir, true);
@@ -79,6 +75,14 @@ namespace GSMDemo.Tests
 			form.Show();
 			Does(() => Call(form, "tRingCheck_Tick", null, EventArgs.Empty), answers);
 			return form;
+		}
+
+		/// <summary>Closes the main window; the process would end then, so its timers stop.</summary>
+		public static void Exit(MainForm form)
+		{
+			Get<System.Windows.Forms.Timer>(form, "tRingCheck").Enabled = false;
+			Get<System.Windows.Forms.Timer>(form, "tSMSCheck").Enabled = false;
+			form.Close();
 		}
 
 		/// <summary>
@@ -134,6 +138,12 @@ namespace GSMDemo.Tests
 		public static void Click(Control owner, string caption)
 		{
 			Controls(owner).OfType<Button>().Single(b => b.Text == caption).PerformClick();
+		}
+
+		public static void Press(ToolBar bar, int button)
+		{
+			MethodInfo click = typeof(ToolBar).GetMethod("OnButtonClick", BindingFlags.Instance | BindingFlags.NonPublic);
+			click.Invoke(bar, new object[] { new ToolBarButtonClickEventArgs(bar.Buttons[button]) });
 		}
 
 		/// <summary>Types keys at the end of the box as the keyboard would, one WM_CHAR each.</summary>

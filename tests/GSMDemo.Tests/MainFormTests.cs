@@ -21,6 +21,8 @@ namespace GSMDemo.Tests
 				Assert.Equal("SMS(2)", tabs.TabPages[1].Text);
 				Assert.Equal(2, inbox.Items.Count);
 				Assert.StartsWith("01.12.2026", inbox.Items[0].Text);
+				Assert.StartsWith("10:15", inbox.Items[0].SubItems[1].Text);
+				Assert.StartsWith("+4915122222", inbox.Items[1].SubItems[2].Text);
 				Assert.Equal("Lost Calls(1)", tabs.TabPages[2].Text);
 			}
 		}
@@ -154,6 +156,35 @@ namespace GSMDemo.Tests
 				string log = modem.Log;
 				int closed = log.LastIndexOf("gsmsdk: close port"), off = log.LastIndexOf("gsmsdk: power off");
 				Assert.True(0 <= closed && closed < off && off < log.LastIndexOf("gsmsdk: power on") && off < log.LastIndexOf("gsmsdk: open port"), log);
+			}
+		}
+	
+		[Fact]
+		public void LostCallsKeepTheNewestTen()
+		{
+			using (Modem modem = new Modem())
+			{
+				string calls = string.Concat(Enumerable.Range(1, 9).Select(n => "<CALL Date=\"1.12.2026\" Time=\"09:00\" Number=\"" + n + "\" />"));
+				MainForm form = Person.Start("<CALLS>" + calls + "</CALLS>");
+				Person.Does(() => modem.Write("ring", "+491"), box => modem.Delete("ring"));
+				Person.Does(() => modem.Write("ring", "+492"), box => modem.Delete("ring"));
+				ListView lost = Person.Get<ListView>(form, "lsllost");
+				Assert.Equal(new[] { "+492", "+491", "1", "2", "3", "4", "5", "6", "7", "8" },
+					lost.Items.Cast<ListViewItem>().Select(item => item.SubItems[2].Text));
+			}
+		}
+
+		[Fact]
+		public void ExitClosesTheModuleSavesTheLostCallsAndRemovesTheIcon()
+		{
+			using (Modem modem = new Modem())
+			{
+				MainForm form = Person.Start();
+				Person.Does(() => modem.Write("ring", "+4915112345"), box => modem.Delete("ring"));
+				Person.Exit(form);
+				Assert.Contains("gsmsdk: close port", modem.Log);
+				Assert.Contains("Shell_NotifyIcon Delete", modem.Log);
+				Assert.Contains("Number=\"+4915112345\"", File.ReadAllText(Path.Combine(Person.ExeDir, "LostCalls.xml")));
 			}
 		}
 	}
