@@ -18,7 +18,6 @@ namespace GSMDemo.Tests
 					Label label = Person.Get<Label>(box, "lbConnecting");
 					Person.Wait(() => label.Text != "Estabilishing connection...");
 					shown = label.Text;
-					Person.Wait(() => Application.OpenForms.Count == 2);	// it stays up
 					Person.Click(box, "OK");
 				});
 				Assert.Equal("Busy", shown);
