@@ -873,7 +873,11 @@ namespace GSMDemo
 				y = (RssiBarHeight + 1) - (width - 1) + RssiBarsY;
 				g.FillRectangle(RssiBarBrushColor, x, y, 2 * RssiBarWidth, width);
 			}
-			g.Dispose();
+			RssiBarBrushColor.Dispose();
+			if (e == null)
+			{
+				g.Dispose();
+			}
 		}
 
 		private void tbSMS_ButtonClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)

@@ -91,6 +91,9 @@ namespace GSMDemo
 		[DllImport( "coredll", SetLastError=true ) ]
 		private static extern IntPtr ExtractIconEx( string lpszFile, int hIconIndex, int hiconLarge, ref IntPtr hIcon, uint nIcons );
 
+		[DllImport( "coredll", SetLastError=true ) ]
+		private static extern bool DestroyIcon( IntPtr hIcon );
+
 		#endregion
 
 		#region Nested classes
@@ -199,6 +202,11 @@ namespace GSMDemo
 		{
 			// Hiding first removes the icon from the shell; this throws if the Delete call fails.
 			Visible = false;
+			if( disposing )
+			{
+				m_msgwnd.Dispose();
+				DestroyIcon( IconHandle );
+			}
 			base.Dispose( disposing );
 		}
 		
@@ -248,6 +256,7 @@ namespace GSMDemo
 			{
 				// Text longer than 64 characters encodes past 128 bytes, and CopyTo then throws
 				// because the buffer ends at 152.
+				Array.Clear( m_data, 24, 128 );
 				Encoding.Unicode.GetBytes( value ).CopyTo( m_data, 24 );
 				m_flags |= NotifyIconFlags.ToolTip;
 				BitConverter.GetBytes( (uint)m_flags ).CopyTo( m_data, 12 );

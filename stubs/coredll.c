@@ -38,3 +38,9 @@ intptr_t ExtractIconEx(const char *file, int index, int large, intptr_t *icon, u
 	*icon = 1;
 	return *icon;
 }
+
+int DestroyIcon(intptr_t icon)
+{
+	fprintf(stderr, "coredll: DestroyIcon %ld\n", (long)icon);
+	return 1;
+}

@@ -18,16 +18,16 @@ namespace Microsoft.WindowsCE.Forms
 		public IntPtr LParam { get; set; }
 	}
 
-	public class MessageWindow
+	public class MessageWindow : IDisposable
 	{
-		private sealed class Window : System.Windows.Forms.NativeWindow
+		private sealed class Window : System.Windows.Forms.Control
 		{
 			private MessageWindow owner;
 
 			public Window(MessageWindow owner)
 			{
 				this.owner = owner;
-				CreateHandle(new System.Windows.Forms.CreateParams { Caption = "" });
+				CreateHandle();
 			}
 
 			protected override void WndProc(ref System.Windows.Forms.Message m)
@@ -48,6 +48,11 @@ namespace Microsoft.WindowsCE.Forms
 		public IntPtr Hwnd
 		{
 			get { return window.Handle; }
+		}
+
+		public void Dispose()
+		{
+			window.Dispose();
 		}
 
 		protected virtual void WndProc(ref Message m)

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -131,6 +132,12 @@ namespace GSMDemo.Tests
 			{
 				MainForm form = Person.Start();
 				Person.Wait(() => Person.Get<int>(form, "RSSI_Bars") == 5);
+				using (Bitmap screen = new Bitmap(240, 320))
+				using (Graphics g = Graphics.FromImage(screen))
+				{
+					Person.Call(form, "OnPaint", new PaintEventArgs(g, form.ClientRectangle));
+					g.FillRectangle(Brushes.White, 0, 0, 1, 1);	// the Graphics a repaint hands in stays usable
+				}
 				modem.Write("rssi", "9");
 				Person.Wait(() => Person.Get<int>(form, "RSSI_Bars") == 2);
 				modem.Write("rssi", "99");
