@@ -148,7 +148,7 @@ namespace GSMDemo
 			base.Dispose( disposing );
 		}
 
-		#region Windows Form Designer generated code_
+		#region Windows Form Designer generated code
 		/// <summary>
 		/// Required method for Designer support - do not modify
 		/// the contents of this method with the code editor.
@@ -393,7 +393,7 @@ namespace GSMDemo
             this.lslOutBox.Size = new System.Drawing.Size(232, 112);
             this.lslOutBox.SmallImageList = this.imgSms;
             this.lslOutBox.View = System.Windows.Forms.View.Details;
-            this.lslOutBox.SelectedIndexChanged += new System.EventHandler(this.lslOutnBox_SelectedIndexChanged);
+            this.lslOutBox.SelectedIndexChanged += new System.EventHandler(this.lslOutBox_SelectedIndexChanged);
             // columnHeader3
             this.columnHeader3.Text = "To";
             this.columnHeader3.Width = 220;
@@ -492,7 +492,7 @@ namespace GSMDemo
             this.tbbRefresh.ImageIndex = 4;
             // tSMSCheck
             this.tSMSCheck.Interval = 10000;
-            this.tSMSCheck.Tick += new System.EventHandler(this.tFirstCheck_Tick);
+            this.tSMSCheck.Tick += new System.EventHandler(this.tSMSCheck_Tick);
             // MainForm
             this.ClientSize = new System.Drawing.Size(238, 239);
             this.Controls.Add(this.tcGSMDemo);
@@ -1197,7 +1197,7 @@ namespace GSMDemo
 			}
 		}
 
-		private void lslOutnBox_SelectedIndexChanged(object sender, System.EventArgs e)
+		private void lslOutBox_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			if (this.lslOutBox.SelectedIndices.Count > 0)
 			{
@@ -1346,7 +1346,7 @@ namespace GSMDemo
 			}
 		}
 
-		private void tFirstCheck_Tick(object sender, System.EventArgs e)
+		private void tSMSCheck_Tick(object sender, System.EventArgs e)
 		{
 			if (this.RequireInitialization == false)
 			{

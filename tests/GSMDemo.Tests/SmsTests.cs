@@ -12,7 +12,7 @@ namespace GSMDemo.Tests
 		const string Messages = "1\tREAD\t01.12.2026\t10:15\t+4915111111\tHello\n2\tREAD\t02.12.2026\t11:30\t+4915122222\tSecond\n"
 			+ "3\tUNSENT\t03.12.2026\t12:00\t+4915133333\tDraft\n4\tSENT\t04.12.2026\t13:00\t+4915144444\tGone\n";
 
-		static void Check(MainForm form) { Person.Call(form, "tFirstCheck_Tick", null, EventArgs.Empty); }
+		static void Check(MainForm form) { Person.Call(form, "tSMSCheck_Tick", null, EventArgs.Empty); }
 
 		static MainForm Open()
 		{
