@@ -179,33 +179,27 @@ namespace GSMDemo
 		}
 		public static bool  GetSMSTime(int idx, string tm)
 		{
-			bool b = DLGSM_GetSMSTime( idx, tm);
-			return b;
+			return DLGSM_GetSMSTime( idx, tm);
 		}
 		public static bool  GetSMSDate(int idx, string dt)
 		{
-			bool b = DLGSM_GetSMSDate(idx, dt);
-			return b;
+			return DLGSM_GetSMSDate(idx, dt);
 		}
 		public static bool  GetSMSNumber(int idx, string num)
 		{
-			bool b = DLGSM_GetSMSNumber(idx, num);
-			return b;
+			return DLGSM_GetSMSNumber(idx, num);
 		}
 		public static bool  ReadSMS(int idx, string txt)
 		{
-			bool b = DLGSM_ReadSMS(idx, txt);
-			return b;
+			return DLGSM_ReadSMS(idx, txt);
 		}
 		public static bool  Delete(int idx)
 		{
-			bool b = DLGSM_DeleteSMS(idx);
-			return b;
+			return DLGSM_DeleteSMS(idx);
 		}
 		public static bool  GetSMSID(int idx, out int ID)
 		{
-			bool b = DLGSM_GetSMSID(idx, out ID);
-			return b;
+			return DLGSM_GetSMSID(idx, out ID);
 		}
 	}
 }

@@ -1358,7 +1358,6 @@ namespace GSMDemo
 
 		private bool InsertCall(string CallerId)
 		{
-			bool bRetur = true;
 			Message mes = new Message();
 			mes.Number = CallerId;
 			mes.Date = DateTime.Today.ToShortDateString();
@@ -1373,7 +1372,7 @@ namespace GSMDemo
 			{
 				this._LostCalls.Insert(0, mes);
 			}
-			return bRetur;
+			return true;
 		}
 
 		private void tcGSMDemo_SelectedIndexChanged(object sender, System.EventArgs e)
