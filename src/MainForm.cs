@@ -27,7 +27,7 @@ namespace GSMDemo
 
 		private const int ConversionToMilliSeconds = 1000;
 		private int PollingSeconds = 2;
-		private int PollingMilliSeconds = 1000/2;	// Two times a second
+		private int PollingMilliSeconds = ConversionToMilliSeconds/2;	// Two times a second
 		private System.Windows.Forms.Timer tRingCheck;
 
 		private AnswerDialogBox answerdb;

@@ -204,7 +204,7 @@ namespace GSMDemo
 		{
 			// Appends the pressed button's caption, a single digit, unless eight digits are
 			// already there.
-			if (tbPIN.Text.Length < 8) tbPIN.Text = tbPIN.Text + ((Button)sender).Text;
+			if (tbPIN.Text.Length < tbPIN.MaxLength) tbPIN.Text = tbPIN.Text + ((Button)sender).Text;
 		}
 
 		private void bCancel_Click(object sender, System.EventArgs e)
